@@ -56,7 +56,7 @@ class MainClass {
             // Unlike Resolve, a missing or unloadable resource here is not caught and aborts type
             // initialisation, so every listed name must exist in the resource set.
             Assembly loaded = Assembly.Load((byte[])rm.GetObject(name));
-            list[loaded.FullName] = loaded;
+            list[name] = loaded;
         }
     }
 
