@@ -14,9 +14,9 @@ class MainClass {
     /// Answers assembly requests from the embedded resources, caching each loaded assembly by full
     /// name; returning null lets the runtime report the load failure.
     /// </summary>
-    static Assembly Resolve(object a,ResolveEventArgs b)
+    static Assembly Resolve(object sender,ResolveEventArgs args)
     {
-        string a_name = b.Name; Assembly a_dll;
+        string a_name = args.Name; Assembly a_dll;
         if (!list.ContainsKey(a_name))
         {
             try {
@@ -91,11 +91,11 @@ class MainClass {
     }
     
     [STAThread]
-    public static void Main(string[] a)
+    public static void Main(string[] args)
     {
         System.Windows.Forms.Application.EnableVisualStyles();
         System.Windows.Forms.Application.SetCompatibleTextRenderingDefault(false);
-        MainClass ykl = new MainClass();
-        ykl.RunCode(a);
+        MainClass program = new MainClass();
+        program.RunCode(args);
     }
 }
