@@ -68,7 +68,7 @@ class MainClass {
         AppDomain.CurrentDomain.AssemblyResolve -= Resolve;
         PluginManager.LoadBaseLibrary();
 
-        Produire.TypeModel.PluginManager plugin = new Produire.TypeModel.PluginManager();
+        PluginManager plugin = new PluginManager();
         // Each key must match an entry in the static constructor's list exactly, or the indexer
         // throws KeyNotFoundException.
         plugin.LoadAsStandard(list["utopiat.Host, Version=0.1.0.0, Culture=neutral, PublicKeyToken=cdfd51753ea89a11"], "utopiat.Host.dll");
@@ -82,7 +82,7 @@ class MainClass {
         plugin.LoadAsStandard(list["Produire.Data.Base, Version=1.0.0.0, Culture=neutral, PublicKeyToken=cdfd51753ea89a11"], "Produire.Data.Base.dll");
         
         Assembly entry = Assembly.GetEntryAssembly();
-        se = new Produire.ScriptEngine();
+        se = new ScriptEngine();
         se.ApplicationArguments = to_run;
         se.SetDreamer();
         // The script files are read from the entry assembly and passed in this order.
